@@ -77,9 +77,10 @@ namespace IXRIRIX.Extensibility.Pipes.Default.Tests
             var cancellation = new CancellationTokenSource();
             await _server.AddHandler(_name, new Recorder());
             var run = _server.Run(cancellation.Token);
-            Assert.False(run.Wait(200));
+            await Task.Delay(200);
+            Assert.False(run.IsCompleted);
             cancellation.Cancel();
-            Assert.True(run.Wait(5000));
+            await run.WaitAsync(TimeSpan.FromSeconds(5));
             await Assert.ThrowsAsync<TimeoutException>(() => Send("gone"));
         }
 
