@@ -79,6 +79,8 @@ namespace IXRIRIX.Extensibility.Pipes.Default.Tests
             var run = _server.Run(cancellation.Token);
             await Task.Delay(200);
             Assert.False(run.IsCompleted);
+            using var idle = new NamedPipeClientStream(".", _name, PipeDirection.Out);
+            await idle.ConnectAsync(500);
             cancellation.Cancel();
             await run.WaitAsync(TimeSpan.FromSeconds(5));
             await Assert.ThrowsAsync<TimeoutException>(() => Send("gone"));

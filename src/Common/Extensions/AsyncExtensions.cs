@@ -6,10 +6,10 @@ namespace IXRIRIX.Common.Extensions
 {
     public static class AsyncExtensions
     {
-        public static async Task<byte[]> ReadFullyAsync(this Stream stream, int bufferSize)
+        public static async Task<byte[]> ReadFullyAsync(this Stream stream, int bufferSize, CancellationToken token)
         {
             var result = new MemoryStream();
-            await stream.CopyToAsync(result, bufferSize);
+            await stream.CopyToAsync(result, bufferSize, token);
             return result.ToArray();
         }
 
